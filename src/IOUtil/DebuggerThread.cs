@@ -21,8 +21,8 @@ namespace Com.IOUtil
             // The event is named, so another process can set it; System and Administrators get
             // full control.
             EventWaitHandleSecurity security = new EventWaitHandleSecurity();
-            security.AddAccessRule(new EventWaitHandleAccessRule("System", EventWaitHandleRights.FullControl, AccessControlType.Allow));
-            security.AddAccessRule(new EventWaitHandleAccessRule("Administrators", EventWaitHandleRights.FullControl, AccessControlType.Allow));
+            security.AddAccessRule(new EventWaitHandleAccessRule(@"NT AUTHORITY\SYSTEM", EventWaitHandleRights.FullControl, AccessControlType.Allow));
+            security.AddAccessRule(new EventWaitHandleAccessRule(@"BUILTIN\Administrators", EventWaitHandleRights.FullControl, AccessControlType.Allow));
 
             bool createdNew = false;
             debugEventHandle = new EventWaitHandle(false, EventResetMode.ManualReset, "Diagnostics_Event", out createdNew, security);

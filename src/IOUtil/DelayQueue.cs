@@ -42,7 +42,7 @@ namespace Com.IOUtil
             // A non-positive delay becomes -1, which the timer treats as infinite, so nothing is
             // ever processed until ChangeTime.
             this.delayTime = delayTime > 0 ? delayTime : -1;
-            timer = new System.Threading.Timer(new TimerCallback(TTimerCallback), null, delayTime, delayTime);
+            timer = new System.Threading.Timer(new TimerCallback(TTimerCallback), null, this.delayTime, this.delayTime);
             lastCount = 0;         
         }
         public DelayQueue()
@@ -128,6 +128,10 @@ namespace Com.IOUtil
             if (FileProcess != null)
             {
                 FileProcess(file);
+            }
+            if (callback != null)
+            {
+                callback(file);
             }
         }
         public void Dispose()

@@ -349,6 +349,15 @@ namespace Com.IOUtil
         }
         public static void CopyDirectory(string file, string directory)
         {
+            string destDirectory = CreateDirectory(Path.Combine(directory, Path.GetFileName(file)));
+            foreach (string f in Directory.GetFiles(file))
+            {
+                CopyFile(f, destDirectory, true);
+            }
+            foreach (string d in Directory.GetDirectories(file))
+            {
+                CopyDirectory(d, destDirectory);
+            }
         }
         /// <summary>
         /// 判断指定路径是否为目录

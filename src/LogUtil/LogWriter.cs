@@ -19,10 +19,10 @@ namespace Com.LogUtil
         /// <param name="logFile">ログファイル名</param>
         public LogWriter(string logFile)
         {
-            // Only the field is set, so maxSize keeps its default of 0 and any non-empty log is
-            // rolled over on open and on every write.
+            // Without a size there is no limit, so every line stays in the file.
             this.logFile = logFile;
-            _LogWriter(logFile, 0);
+            this.maxSize = int.MaxValue;
+            _LogWriter(logFile, this.maxSize);
         }
 
         /// <summary>

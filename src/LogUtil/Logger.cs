@@ -9,8 +9,7 @@ namespace Com.LogUtil
         #region メンバ
 
         /// <summary>
-        /// The listener is created once and then cached; Change does not reset it, so a new file
-        /// name never reopens it.
+        /// The listener is created on first use and cached until Change or UnInitial closes it.
         /// </summary>
         private static TextWriterTraceListener twtl = null;
         private static string logFile = "";
@@ -30,6 +29,7 @@ namespace Com.LogUtil
             // Clears every Trace listener in the process, including ones this class did not add.
             if (Trace.Listeners.Count > 0) Trace.Listeners.Clear();
             Trace.Close();
+            CloseTWTL();
         }
 
         public static void Initial(string file)
@@ -68,7 +68,17 @@ namespace Com.LogUtil
             {
                 Trace.Listeners.Remove(twtl);
             }
+            CloseTWTL();
             Initial(file);
+        }
+
+        private static void CloseTWTL()
+        {
+            if (twtl != null)
+            {
+                twtl.Close();
+                twtl = null;
+            }
         }
 
         #endregion
@@ -90,10 +100,9 @@ namespace Com.LogUtil
         public static void TraceMessage(string message)
         {
             Trace.WriteLine("[" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "]" + "\t" + message);
+            // Flush after each line is kept because long single-line output was losing messages
+            // without it. Trace.Refresh is not called: it drops the listener that Initial added.
             Trace.Flush();
-            // Flush and Refresh after each line are kept because long single-line output was
-            // losing messages without them.
-            Trace.Refresh();
         }
 
         public static void WriteLineIf(bool condition, string message)
@@ -102,7 +111,6 @@ namespace Com.LogUtil
             {
                 Trace.WriteLineIf(condition, "[" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "]" + "\t" + message);
                 Trace.Flush();
-                Trace.Refresh();
             }
             else if (flag == 1)
             {

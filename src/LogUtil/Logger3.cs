@@ -248,7 +248,7 @@ namespace Com.LogUtil {
                 // current day and size slot.
                 LogStrategy();
                 StringBuilder sb = new StringBuilder();
-                sb.AppendLine(string.Format(_Trace_MSG, codeID, dt.ToString("yyyy/MM/dd hh:mm:ss")));
+                sb.AppendLine(string.Format(_Trace_MSG, codeID, dt.ToString("yyyy/MM/dd HH:mm:ss")));
                 sb.AppendLine(msg);
                 System.Diagnostics.Trace.WriteLine(sb.ToString());
             }
@@ -265,7 +265,7 @@ namespace Com.LogUtil {
             if (ex != null) {
                 LogStrategy();
                 StringBuilder sb = new StringBuilder();
-                sb.AppendLine(string.Format(_Trace_Exception, codeID, dt.ToString("yyyy/MM/dd hh:mm:ss")));
+                sb.AppendLine(string.Format(_Trace_Exception, codeID, dt.ToString("yyyy/MM/dd HH:mm:ss")));
                 // Writes the whole InnerException chain, outermost first, with one block per
                 // exception.
                 while (ex != null) {
@@ -305,7 +305,7 @@ namespace Com.LogUtil {
             if (!string.IsNullOrEmpty(sql)) {
                 LogStrategy();
                 StringBuilder strMsg = new StringBuilder();
-                strMsg.AppendLine(string.Format(_Trace_SQL, codeID, dt.ToString("yyyy/MM/dd hh:mm:ss")));
+                strMsg.AppendLine(string.Format(_Trace_SQL, codeID, dt.ToString("yyyy/MM/dd HH:mm:ss")));
                 strMsg.AppendLine("SQL:");
                 strMsg.AppendLine(" " + sql.Replace("\r\n", "").Replace(" ", " "));
                 strMsg.AppendLine("Parameter:");

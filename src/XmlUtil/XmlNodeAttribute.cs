@@ -24,13 +24,13 @@ namespace Com.XmlUtil {
 
         public static bool GetBooleanAttribute(XmlElement xmlNode, string attributeName) {
             if (xmlNode.HasAttribute(attributeName)) {
-                // Only values matching "true" or "false" reach XmlConvert. Values such as "1" or
-                // "0" give false instead of throwing.
+                // Only values matching "true" or "false" in any case reach XmlConvert, lower-cased.
+                // Values such as "1" or "0" give false instead of throwing.
                 if ((string.Compare(xmlNode.GetAttribute(attributeName), "true", true) != 0 && string.Compare(xmlNode.GetAttribute(attributeName), "false", true) != 0)) {
                     return false;
                 }
 
-                return XmlConvert.ToBoolean(xmlNode.GetAttribute(attributeName));
+                return XmlConvert.ToBoolean(xmlNode.GetAttribute(attributeName).ToLowerInvariant());
             }
 
             return false;
