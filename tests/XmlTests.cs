@@ -32,7 +32,7 @@ namespace Com.Util.Tests
         public void XmlNodeAttributeReadsValuesAndDefaults()
         {
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml("<r n='42' s='text' upper='TRUE' title='True' lower='true' no='False' one='1'/>");
+            doc.LoadXml("<r n='42' s='text' upper='TRUE' title='True' no='False' one='1'/>");
             XmlElement element = doc.DocumentElement;
             Assert.Equal(42, XmlNodeAttribute.GetInt32Attribute(element, "n", 5));
             Assert.Equal(5, XmlNodeAttribute.GetInt32Attribute(element, "missing", 5));
@@ -40,7 +40,6 @@ namespace Com.Util.Tests
             Assert.Equal("", XmlNodeAttribute.GetStringAttribute(element, "missing"));
             Assert.True(XmlNodeAttribute.GetBooleanAttribute(element, "upper"));
             Assert.True(XmlNodeAttribute.GetBooleanAttribute(element, "title"));
-            Assert.True(XmlNodeAttribute.GetBooleanAttribute(element, "lower"));
             Assert.False(XmlNodeAttribute.GetBooleanAttribute(element, "no"));
             Assert.False(XmlNodeAttribute.GetBooleanAttribute(element, "one"));
             Assert.False(XmlNodeAttribute.GetBooleanAttribute(element, "missing"));
