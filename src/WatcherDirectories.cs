@@ -105,10 +105,12 @@ public class WatcherDirectories
         }
 
         #region LogWriter
-        // The logger passed into the constructor is disposed here as well, so callers must not
-        // keep using it afterwards.
+        // The logger and queue passed into the constructor are disposed here as well, so callers
+        // must not keep using them afterwards.
         if (this.logWriter != null)
             this.logWriter.Dispose();
+        if (this.delayQueue != null)
+            this.delayQueue.Dispose();
         #endregion
 
     }

@@ -44,7 +44,9 @@ public class WatcherDirectory
 
         directoryParameter = _directoryParameter;
 
-        delayQueue.ChangeTime(_directoryParameter.DelayTime);
+        // The given queue may serve several folders, so this folder's files wait its own
+        // DelayTime in a queue of their own, which then hands them to the given queue.
+        delayQueue = new Com.IOUtil.DelayQueue(delayQueue.ProcessFile, _directoryParameter.DelayTime);
 
         delayQueue.ReWatcherDirectory += new Com.IOUtil.DelayQueue.ReWatcherDirectoryHandler(delayQueue_ReWatcherDirectory);
 
@@ -70,9 +72,17 @@ public class WatcherDirectory
                 {
                     foreach (string s in oldFiles)
                     {
-                        File.Delete(s);
+                        // A file that cannot be deleted is logged, and the rescan goes on.
+                        try
+                        {
+                            File.Delete(s);
 
-                        logWriter.WriteLine(s + "被删除");
+                            logWriter.WriteLine(s + "被删除");
+                        }
+                        catch (Exception ex)
+                        {
+                            logWriter.WriteLine(s + "\t" + ex.ToString());
+                        }
                     }
                 }
                 else if (directoryParameter.ExpireFileProcMode == 1)
@@ -118,8 +128,8 @@ public class WatcherDirectory
     }
 
     /// <summary>
-    /// This also disposes the queue and writer passed to the constructor. Because each field is
-    /// nulled, a second call does nothing.
+    /// This also disposes the watcher's own queue and the writer passed to the constructor.
+    /// Because each field is nulled, a second call does nothing.
     /// </summary>
     public void Uninitialize()
     {

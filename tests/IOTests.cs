@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Com.IOUtil;
 using Xunit;
 
@@ -137,6 +138,11 @@ namespace Com.Util.Tests
                 Assert.Equal(Encoding.ASCII, TxtFileEncoding.GetEncoding(stream, Encoding.ASCII));
             }
 
+            using (StreamWriter log = new StreamWriter(bytes("held", new byte[] { 0xFE, 0xFF, 0x00, 0x61 }), true))
+            {
+                Assert.Equal(Encoding.BigEndianUnicode, TxtFileEncoding.GetEncoding(Path.Combine(dir, "held")));
+            }
+
             string text = Path.Combine(dir, "text.txt");
             File.WriteAllText(text, "héllo", Encoding.BigEndianUnicode);
             Assert.Equal("héllo", IO.ReadAllText(text));
@@ -175,9 +181,12 @@ namespace Com.Util.Tests
         }
 
         [Fact]
-        public void RunDosCommandReturnsItsOutput()
+        public async Task RunDosCommandReturnsItsOutput()
         {
             Assert.Equal("42\n", IO.RunDosCommand("echo $((6 * 7))"));
+            Task<string> noisy = Task.Run(() => IO.RunDosCommand("head -c 200000 /dev/zero >&2; echo done"));
+            Assert.Same(noisy, await Task.WhenAny(noisy, Task.Delay(10000)));
+            Assert.Equal("done\n", await noisy);
         }
 
         [Fact]

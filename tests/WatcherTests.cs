@@ -26,7 +26,7 @@ namespace Com.Util.Tests
         [Fact]
         public void WatchedFilesMatchingFilterReachHandlerOnceDelayHasPassed()
         {
-            string dir = TestDir.New("watch");
+            string dir = TestDir.New("watch"), slow = TestDir.New("watch_slow");
             List<string> handled = new List<string>();
             DelayQueue queue = new DelayQueue();
             queue.FileProcess += f => Add(handled, f);
@@ -34,11 +34,13 @@ namespace Com.Util.Tests
             watchers.Initialize(new[]
             {
                 new DirectoryWatcherParameter { Path = "" },
-                new DirectoryWatcherParameter { Path = dir, Filter = "*.xml", DelayTime = 1000 }
+                new DirectoryWatcherParameter { Path = dir, Filter = "*.xml", DelayTime = 1000 },
+                new DirectoryWatcherParameter { Path = slow, Filter = "*.xml", DelayTime = 60000 }
             });
             Stopwatch watch = Stopwatch.StartNew();
             File.WriteAllText(Path.Combine(dir, "a.xml"), "<a/>");
             File.WriteAllText(Path.Combine(dir, "b.txt"), "b");
+            File.WriteAllText(Path.Combine(slow, "c.xml"), "<c/>");
 
             Assert.True(TestDir.WaitFor(() => Copy(handled).Length > 0));
             Assert.True(watch.ElapsedMilliseconds >= 900);
@@ -55,22 +57,32 @@ namespace Com.Util.Tests
             string oldDeleted = TestDir.Old(Path.Combine(deleting, "old.xml"), 120);
             string fresh = TestDir.Old(Path.Combine(deleting, "fresh.xml"), 0);
             string oldQueued = TestDir.Old(Path.Combine(queuing, "old.xml"), 120);
+            string undeletable = TestDir.Old(Path.Combine(deleting, "undeletable.xml"), 120);
+            Process.Start("chattr", "+i " + undeletable).WaitForExit();
             List<string> handled = new List<string>();
             WatcherDirectory deleter = new WatcherDirectory(new LogWriter(log), new DelayQueue(f => Add(handled, f), 500));
             deleter.CreateWatcher(new DirectoryWatcherParameter { Path = deleting, Filter = "*.xml", TTL = 3600000, DelayTime = 500, ExpireFileProcMode = -1 });
             WatcherDirectory queuer = new WatcherDirectory(new TraceWriter(), new DelayQueue(f => Add(handled, f), 500));
             queuer.CreateWatcher(new DirectoryWatcherParameter { Path = queuing, Filter = "*.xml", TTL = 3600000, DelayTime = 500, ExpireFileProcMode = 1 });
 
-            Thread.Sleep(50000);
-            Assert.Empty(Copy(handled));
-            Assert.True(TestDir.WaitFor(() => Copy(handled).Length >= 2, 30000));
-            Thread.Sleep(1000);
-            deleter.Uninitialize();
-            queuer.Uninitialize();
+            try
+            {
+                Thread.Sleep(50000);
+                Assert.Empty(Copy(handled));
+                Assert.True(TestDir.WaitFor(() => Copy(handled).Length >= 3, 30000));
+                Thread.Sleep(1000);
+                deleter.Uninitialize();
+                queuer.Uninitialize();
+            }
+            finally
+            {
+                Process.Start("chattr", "-i " + undeletable).WaitForExit();
+            }
 
-            Assert.Equal(new[] { fresh, oldQueued }.OrderBy(f => f), Copy(handled).OrderBy(f => f));
+            Assert.Equal(new[] { fresh, oldQueued, undeletable }.OrderBy(f => f), Copy(handled).OrderBy(f => f));
             Assert.False(File.Exists(oldDeleted));
             Assert.Contains(oldDeleted + "被删除", TestDir.Read(log));
+            Assert.Contains(undeletable + "\t", TestDir.Read(log));
         }
 
         [Fact]
@@ -166,6 +178,7 @@ namespace Com.Util.Tests
             string file = TestDir.Old(Path.Combine(TestDir.New("nodelay"), "a.xml"), 1);
             List<string> handled = new List<string>();
             DelayQueue queue = new DelayQueue(f => Add(handled, f), -5);
+            queue.ChangeTime(-5);
             queue.Enqueue(file);
             Thread.Sleep(500);
             Assert.Empty(Copy(handled));

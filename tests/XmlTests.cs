@@ -73,8 +73,10 @@ namespace Com.Util.Tests
             Assert.Equal("/rooted.xsd", IO.CombinePath("/rooted.xsd"));
             Assert.Equal("", IO.CombinePath(""));
             using (Stream stream = IO.OpenSchemaStream(relative))
+            using (Stream other = IO.OpenSchemaStream(relative))
             {
                 Assert.Equal(Schema, new StreamReader(stream).ReadToEnd());
+                Assert.Equal(Schema, new StreamReader(other).ReadToEnd());
             }
             Assert.Null(IO.OpenSchemaStream("tmp/none.xsd"));
             Assert.Null(IO.OpenSchemaStream(""));
@@ -124,10 +126,14 @@ namespace Com.Util.Tests
             DataSet set = new DataSet();
             IO.ReadXmlSchema(set, Schema, "Set");
             set.Tables["Item"].Rows.Add(7, "seven");
+            string atRoot = Path.Combine(Path.GetPathRoot(dir), unique + "_set.xml");
+            File.WriteAllText(atRoot, "kept");
 
             DataSet plain = new DataSet();
             plain.ReadXml(IO.WriteTo(set, dir, unique + "_set.xml", XmlWriteMode.WriteSchema));
             Assert.Equal("seven", plain.Tables["Item"].Rows[0]["name"]);
+            Assert.Equal("kept", File.ReadAllText(atRoot));
+            File.Delete(atRoot);
 
             DataTable table = new DataTable();
             table.ReadXml(IO.WriteTo(set.Tables["Item"], dir, unique + "_table.xml", XmlWriteMode.WriteSchema));

@@ -28,9 +28,12 @@ namespace Com.IOUtil
             StringBuilder buffer = new StringBuilder();
 
             // Lines come out in dictionary order, not time order.
-            foreach (string message in messages.Values)
+            lock (messages)
             {
-                buffer.Append(message + "\r\n");
+                foreach (string message in messages.Values)
+                {
+                    buffer.Append(message + "\r\n");
+                }
             }
 
             return buffer.ToString();

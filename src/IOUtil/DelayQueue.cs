@@ -65,8 +65,9 @@ namespace Com.IOUtil
         }
         public void ChangeTime(int dueTime)
         {
-            delayTime = dueTime;
-            timer.Change(dueTime, dueTime);
+            // Non-positive becomes -1, as in the constructor.
+            delayTime = dueTime > 0 ? dueTime : -1;
+            timer.Change(delayTime, delayTime);
         }
         void TTimerCallback(object state)
         {

@@ -29,12 +29,12 @@ namespace Com.IOUtil
         /// <returns></returns>
         public static string WriteTo(DataSet dataSet, string directory, string fileName, XmlWriteMode mode)
         {
-            // The XML is first written to a file of the same name at the root of the directory's
-            // drive, then moved into place, so a watcher on the target directory only ever sees
-            // the finished file. Same drive keeps the move a rename; if a file of that name
-            // already exists at the root or in the target, the write or move throws.
+            // The XML is first written to a file of a new unique name at the root of the
+            // directory's drive, then moved into place, so a watcher on the target directory only
+            // ever sees the finished file. Same drive keeps the move a rename; if a file of that
+            // name already exists in the target, the move throws.
             string file = Path.Combine(directory, fileName);
-            string tempFile = Path.Combine(Path.GetPathRoot(directory), fileName);
+            string tempFile = Path.Combine(Path.GetPathRoot(directory), Guid.NewGuid().ToString("N") + "_" + fileName);
             dataSet.WriteXml(tempFile, mode);
             File.Move(tempFile, file);
             return file;
@@ -45,7 +45,7 @@ namespace Com.IOUtil
         public static string WriteTo(DataTable dataTable, string directory, string fileName, XmlWriteMode mode)
         {
             string file = Path.Combine(directory, fileName);
-            string tempFile = Path.Combine(Path.GetPathRoot(directory), fileName);
+            string tempFile = Path.Combine(Path.GetPathRoot(directory), Guid.NewGuid().ToString("N") + "_" + fileName);
             dataTable.WriteXml(tempFile, mode);
             File.Move(tempFile, file);
             return file;
@@ -58,7 +58,7 @@ namespace Com.IOUtil
         public static string CompressTo(DataSet dataSet, string directory, string fileName, XmlWriteMode mode)
         {
             string file = Path.Combine(directory, fileName);
-            string tempFile = Path.Combine(Path.GetPathRoot(directory), fileName);
+            string tempFile = Path.Combine(Path.GetPathRoot(directory), Guid.NewGuid().ToString("N") + "_" + fileName);
             using (FileStream fs = new FileStream(tempFile, FileMode.Create))
             {
                 using (System.IO.Compression.GZipStream gzip = new System.IO.Compression.GZipStream(fs, System.IO.Compression.CompressionMode.Compress))
@@ -77,7 +77,7 @@ namespace Com.IOUtil
         public static string CompressTo(DataTable dataTable, string directory, string fileName, XmlWriteMode mode)
         {
             string file = Path.Combine(directory, fileName);
-            string tempFile = Path.Combine(Path.GetPathRoot(directory), fileName);
+            string tempFile = Path.Combine(Path.GetPathRoot(directory), Guid.NewGuid().ToString("N") + "_" + fileName);
             using (FileStream fs = new FileStream(tempFile, FileMode.Create))
             {
                 using (System.IO.Compression.GZipStream gzip = new System.IO.Compression.GZipStream(fs, System.IO.Compression.CompressionMode.Compress))
@@ -137,7 +137,7 @@ namespace Com.IOUtil
                 if (File.Exists(schameFile))
                 {
                     // The caller owns the returned stream and must dispose it.
-                    return new FileStream(schameFile, FileMode.Open);
+                    return new FileStream(schameFile, FileMode.Open, FileAccess.Read);
                 }
             }
             return null;
@@ -367,9 +367,9 @@ namespace Com.IOUtil
         public static bool IsDirectory(string file)
         {
             // FileInfo.Attributes also reports directories; for a path that does not exist the
-            // attributes are -1, so this returns true.
+            // attributes are -1, which is not a directory.
             FileInfo fileInfo = new FileInfo(file);
-            if ((fileInfo.Attributes & FileAttributes.Directory) != 0)
+            if ((int)fileInfo.Attributes != -1 && (fileInfo.Attributes & FileAttributes.Directory) != 0)
             {
                 return true;
             }
@@ -386,6 +386,10 @@ namespace Com.IOUtil
                 {
                     return false;
                 }
+            }
+            catch (FileNotFoundException)
+            {
+                return false;
             }
             catch (IOException)
             {
@@ -490,13 +494,19 @@ namespace Com.IOUtil
             p.StartInfo.RedirectStandardError = true;//重定向标准错误输出
             p.StartInfo.CreateNoWindow = true;//不显示程序窗口
             p.Start();//启动程序
+            // stderr is read and dropped in the background, so a command that writes much to it
+            // cannot block on a full pipe.
+            p.BeginErrorReadLine();
 
             // The command is typed into cmd's input, followed by exit so that ReadToEnd returns
-            // when the shell closes; stderr is redirected but never read.
+            // when the shell closes.
             p.StandardInput.WriteLine(command);
             p.StandardInput.WriteLine("exit");
 
-            return p.StandardOutput.ReadToEnd();
+            string output = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            p.Close();
+            return output;
         }
         //转换为9位补0字符串
         public static string StrInt(int i)
@@ -542,6 +552,8 @@ namespace Com.IOUtil
             XmlDocument xDoc = new XmlDocument();
             xDoc.XmlResolver = null;
             xDoc.Load(reader);
+            reader.Close();
+            myClient.Dispose();
             return xDoc;
         }
         public static bool IsNumeric(string str)

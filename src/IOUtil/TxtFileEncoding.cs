@@ -55,7 +55,8 @@ namespace Com.IOUtil
             {
                 // Any open or read failure is swallowed and the default encoding is returned
                 // instead.
-                inFile = new FileStream(fileName, FileMode.Open);
+                // Read access that shares writing, so a file held open by a writer is still read.
+                inFile = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 retVal = GetEncoding(inFile, defaultEncoding);
             }
             catch
