@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using Com.IOUtil;
 using Com.LogUtil;
 using Xunit;
@@ -115,26 +116,41 @@ namespace Com.Util.Tests
             Assert.Contains(new string('x', 200), TestDir.Read(next));
         }
 
-        [Fact]
-        public void Logger3WritesNoSwitchedOffKind()
+        /// <summary>Runs a callback in a domain of its own, where Logger3 reads these settings.</summary>
+        static void RunLogger3(string dir, string settings, CrossAppDomainDelegate callback)
         {
-            string dir = TestDir.New("logger3off");
-            string config = Path.Combine(dir, "off.config");
+            string config = Path.Combine(dir, "logger3.config");
             File.WriteAllText(config, "<configuration><appSettings>"
-                + "<add key='Log_PathDir' value='" + dir + "'/><add key='Log_Type' value='2'/><add key='Log_IsAsync' value='false'/>"
-                + "<add key='Log_OpenMsg' value='false'/><add key='Log_OpenSql' value='false'/></appSettings></configuration>");
-            AppDomain domain = AppDomain.CreateDomain("Logger3Off", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+                + "<add key='Log_PathDir' value='" + dir + "'/><add key='Log_IsAsync' value='false'/>" + settings + "</appSettings></configuration>");
+            AppDomain domain = AppDomain.CreateDomain("Logger3", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
             try
             {
-                domain.DoCallBack(TraceEveryKind);
+                domain.DoCallBack(callback);
             }
             finally
             {
                 AppDomain.Unload(domain);
             }
+        }
+
+        [Fact]
+        public void Logger3WritesNoSwitchedOffKind()
+        {
+            string dir = TestDir.New("logger3off");
+            RunLogger3(dir, "<add key='Log_Type' value='2'/><add key='Log_OpenMsg' value='false'/><add key='Log_OpenSql' value='false'/>", TraceEveryKind);
             string text = TestDir.Read(Path.Combine(dir, DateTime.Now.ToString("yyyyMMdd") + "_0.log"));
             Assert.Contains("CodeID[on]", text);
             Assert.DoesNotContain("off", text);
+        }
+
+        [Fact]
+        public void Logger3ConsoleOnlyWritesNoFilePastMaxSize()
+        {
+            string dir = TestDir.New("logger3console");
+            string day = Path.Combine(dir, DateTime.Now.ToString("yyyyMMdd"));
+            File.WriteAllText(day + "_0.log", new string('x', 2000));
+            RunLogger3(dir, "<add key='Log_Type' value='3'/><add key='Log_MaxSize' value='0'/>", () => Logger3.Trace("console only"));
+            Assert.False(File.Exists(day + "_1.log"));
         }
 
         static void TraceEveryKind()
@@ -166,6 +182,17 @@ namespace Com.Util.Tests
         }
 
         [Fact]
+        public void LogWriterRollsOverWhileThreadsWrite()
+        {
+            string dir = TestDir.New("logwriter_threads");
+            using (LogWriter writer = new LogWriter(Path.Combine(dir, "app.log"), 100))
+            {
+                Parallel.For(0, 2000, i => writer.WriteLine("line" + i));
+            }
+            Assert.Contains("\tline", TestDir.Read(Path.Combine(dir, "app.log")));
+        }
+
+        [Fact]
         public void LogWriterWithoutSizeKeepsEveryLine()
         {
             string dir = TestDir.New("logwriter_nosize");
@@ -194,6 +221,8 @@ namespace Com.Util.Tests
             LogCfgParameter relative = new LogCfgParameter(config, folder, 100, false);
             Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder + "app.log"), relative.LogFile);
             Assert.True(Directory.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder)));
+
+            Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bare.log"), new LogCfgParameter("bare.cfg", "", 100).LogFile);
 
             string rooted = Path.Combine(dir, "sub", "named.log");
             Assert.Equal(Path.Combine(dir, "sub", "named.err"), new LogCfgParameter(config, rooted, 100).ErrFile);

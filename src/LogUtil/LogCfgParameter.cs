@@ -36,7 +36,9 @@ namespace Com.LogUtil
                 {
                     logFile = Path.ChangeExtension(configFile, "log");
                 }
-                else if (!Path.IsPathRooted(logFile))
+                // A relative path, given or derived from a relative config file, resolves against
+                // the base directory.
+                if (!Path.IsPathRooted(logFile))
                 {
                     if (String.IsNullOrEmpty(Path.GetFileName(logFile))) 
                     {
@@ -76,8 +78,11 @@ namespace Com.LogUtil
         {
             get
             {
-                // Recomputed from LogFile on each read, so a value set earlier is overwritten.
-                pdbFile = Path.ChangeExtension(LogFile, "pdb");
+                // A value that was set is kept; otherwise it is derived from LogFile on each read.
+                if (String.IsNullOrEmpty(pdbFile))
+                {
+                    return Path.ChangeExtension(LogFile, "pdb");
+                }
                 return pdbFile;
             }
             set

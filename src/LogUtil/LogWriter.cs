@@ -86,14 +86,16 @@ namespace Com.LogUtil
         {
             try
             {
-                // 最大サイズを超えたログは、ファイル名を変更してバックアップ
-                if (stream.Length > maxSize)
-                {
-                    this.Dispose();
-                    this._LogWriter(this.logFile, this.maxSize);
-                }
+                // The roll-over runs under the same lock as the write, so no thread writes to a
+                // stream that another is replacing.
                 lock (this)
                 {
+                    // 最大サイズを超えたログは、ファイル名を変更してバックアップ
+                    if (stream.Length > maxSize)
+                    {
+                        this.Dispose();
+                        this._LogWriter(this.logFile, this.maxSize);
+                    }
                     writer.WriteLine("[" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "]" + "\t" + message);
                 }
             }

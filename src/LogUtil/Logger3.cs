@@ -307,7 +307,7 @@ namespace Com.LogUtil {
                 StringBuilder strMsg = new StringBuilder();
                 strMsg.AppendLine(string.Format(_Trace_SQL, codeID, dt.ToString("yyyy/MM/dd HH:mm:ss")));
                 strMsg.AppendLine("SQL:");
-                strMsg.AppendLine(" " + sql.Replace("\r\n", "").Replace(" ", " "));
+                strMsg.AppendLine(" " + sql.Replace("\r\n", " ").Replace(" ", " "));
                 strMsg.AppendLine("Parameter:");
                 if (parameter != null) {
                     foreach (DbParameter para in parameter) {
@@ -323,9 +323,12 @@ namespace Com.LogUtil {
         /// Chooses the file before each write. On a new day the count resets to 0 and a listener
         /// for that day's _0 file replaces the old one. Otherwise the count moves past every
         /// existing file over the size limit. The outer loop runs once, since every branch returns
-        /// or breaks.
+        /// or breaks. Synchronized, because in async mode pool threads call it at the same time.
+        /// Only Log_Type 1 and 2 write to a file, so any other type changes nothing here.
         /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         private static void LogStrategy() {
+            if (_Log_Type != 1 && _Log_Type != 2) return;
             #region 文件遍历,0为首个文件,无限增大
             while (true) {
                 if (DateTime.Compare(DateTime.Now.Date, _Log_CurrentDate.Date) != 0) {
@@ -336,6 +339,7 @@ namespace Com.LogUtil {
                     System.Diagnostics.Trace.Flush();
                     if (_Log_TWTL != null) {
                         System.Diagnostics.Trace.Listeners.Remove(_Log_TWTL);
+                        _Log_TWTL.Close();
                         _Log_TWTL = null;
                     }
                     // The getter finds the field null and opens a listener on the path built from
@@ -357,6 +361,7 @@ namespace Com.LogUtil {
                         System.Diagnostics.Trace.Flush();
                         if (_Log_TWTL != null) {
                             System.Diagnostics.Trace.Listeners.Remove(_Log_TWTL);
+                            _Log_TWTL.Close();
                             _Log_TWTL = null;
                         }
                         System.Diagnostics.Trace.Listeners.Add(Log_TWTL);
