@@ -1,7 +1,8 @@
 /*
  * Stand-in for Windows' Advapi32.dll service control manager calls, as Com.ScmUtil.Scm
  * declares them: built as libAdvapi32.so beside the assembly, it keeps the services created in
- * this process in a table. No service is ever run. Strings arrive as UTF-16.
+ * this process in a table. No service is ever run. Strings arrive as UTF-16; a queried
+ * configuration's display name is written after its struct, as Windows writes its strings.
  */
 #include <stdint.h>
 #include <string.h>
@@ -12,7 +13,7 @@
 
 typedef struct {
     int used;
-    uint16_t name[MAX_NAME];
+    uint16_t name[MAX_NAME], displayName[MAX_NAME];
     uint32_t serviceType, startType, errorControl;
 } service;
 
@@ -31,6 +32,13 @@ static int same_name(const uint16_t *a, const uint16_t *b)
 {
     while (*a && *a == *b) { a++; b++; }
     return *a == *b;
+}
+
+static size_t length(const uint16_t *s)
+{
+    size_t len = 0;
+    while (s && s[len]) len++;
+    return len;
 }
 
 static service *find(const uint16_t *name)
@@ -56,15 +64,17 @@ uintptr_t CreateService(uintptr_t scm, const uint16_t *serviceName, const uint16
     const uint16_t *binaryPathName, const uint16_t *loadOrderGroup, uintptr_t tagId,
     const uint16_t *dependencies, const uint16_t *serviceStartName, const uint16_t *password)
 {
-    size_t len = 0;
+    size_t len = length(serviceName), displayLen = length(displayName);
     if (!scm || !serviceName || find(serviceName))
         return 0;
-    while (serviceName[len]) len++;
-    if (len >= MAX_NAME)
+    if (len >= MAX_NAME || displayLen >= MAX_NAME)
         return 0;
     for (int i = 0; i < MAX_SERVICES; i++) {
         if (!services[i].used) {
             memcpy(services[i].name, serviceName, (len + 1) * sizeof(uint16_t));
+            memset(services[i].displayName, 0, sizeof services[i].displayName);
+            if (displayName)
+                memcpy(services[i].displayName, displayName, displayLen * sizeof(uint16_t));
             services[i].serviceType = serviceType;
             services[i].startType = startType;
             services[i].errorControl = errorControl;
@@ -92,13 +102,17 @@ int32_t DeleteService(uintptr_t handle)
 int32_t QueryServiceConfig(uintptr_t handle, query_service_config *config, uint32_t bufSize, uint32_t *bytesNeeded)
 {
     service *s = (service *)handle;
-    *bytesNeeded = sizeof(query_service_config);
-    if (!s || !s->used || bufSize < sizeof(query_service_config))
+    if (!s || !s->used)
+        return 0;
+    *bytesNeeded = sizeof(query_service_config) + (length(s->displayName) + 1) * sizeof(uint16_t);
+    if (bufSize < *bytesNeeded)
         return 0;
     memset(config, 0, sizeof(query_service_config));
     config->serviceType = s->serviceType;
     config->startType = s->startType;
     config->errorControl = s->errorControl;
+    config->displayName = config + 1;
+    memcpy(config->displayName, s->displayName, (length(s->displayName) + 1) * sizeof(uint16_t));
     return 1;
 }
 

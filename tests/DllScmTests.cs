@@ -69,7 +69,7 @@ namespace Com.Util.Tests
         public void ServiceIsInstalledManualSwappedToAutomaticAndBackThenDeleted()
         {
             const string name = "ComUtilTestService";
-            SystemService.InstallService(name, "Test service", "/bin/true");
+            Assert.True(SystemService.InstallService(name, "Test service", "/bin/true"));
             Assert.Equal(ServiceStartMode.Manual, Scm.QueryServiceStartType(name));
             Assert.True(SystemService.CanAutomatic(name));
             Assert.False(SystemService.IsAutomatic(name));
@@ -79,8 +79,9 @@ namespace Com.Util.Tests
             Assert.False(SystemService.ChangeStartType(name));
             Assert.Equal(ServiceStartMode.Manual, Scm.QueryServiceStartType(name));
             Assert.False(Scm.CreateService(name, "Again", "/bin/true"));
+            Assert.False(SystemService.InstallService(name, "Again", "/bin/true"));
 
-            SystemService.UninstallService(name);
+            Assert.True(SystemService.UninstallService(name));
             Assert.Equal(ServiceStartMode.Disabled, Scm.QueryServiceStartType(name));
             Assert.False(SystemService.CanAutomatic(name));
             Assert.False(Scm.DeleteService(name));

@@ -4,8 +4,8 @@ using System.Runtime.InteropServices;
 namespace Com.ScmUtil
 {
     /// <summary>
-    /// The fixed Size of 8192 reserves buffer space beyond the fields, because the native call
-    /// writes its strings after the struct.
+    /// The fixed Size of 8192 is that of the buffer Scm passes, because the native call writes
+    /// its strings after the struct.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Size = 8192, CharSet = CharSet.Auto)]
     public struct Query_Service_Config

@@ -40,7 +40,7 @@ namespace Com.ScmUtil
         [DllImport("Advapi32.dll", CharSet = CharSet.Unicode)]
         private static extern Boolean QueryServiceConfig(
             UIntPtr serviceHandle,
-            out Query_Service_Config serviceConfig,
+            IntPtr serviceConfig,
             uint bufSize,
             out uint bytesNeeded);
 
@@ -150,16 +150,18 @@ namespace Com.ScmUtil
                 UIntPtr serviceHandle = OpenService(scmHandle, serviceName, ServicePermissionFlags.QueryConfig);
                 if (serviceHandle != UIntPtr.Zero)
                 {
-                    Query_Service_Config config = new Query_Service_Config();
+                    IntPtr buffer = Marshal.AllocHGlobal(8192);
                     uint bytesUsed;
 
-                    // The buffer size is passed as 8192, but only a fixed struct is received; the
-                    // call fails and the result defaults to Disabled if the real data does not
-                    // fit.
-                    if (QueryServiceConfig(serviceHandle, out config, 8192u, out bytesUsed))
+                    // The call writes the struct and then its strings into an 8192-byte buffer of
+                    // our own, from which the struct is read; the call fails and the result
+                    // defaults to Disabled if the real data does not fit.
+                    if (QueryServiceConfig(serviceHandle, buffer, 8192u, out bytesUsed))
                     {
+                        Query_Service_Config config = (Query_Service_Config)Marshal.PtrToStructure(buffer, typeof(Query_Service_Config));
                         startType = config.startType;
                     }
+                    Marshal.FreeHGlobal(buffer);
 
                     CloseServiceHandle(serviceHandle);
                 }

@@ -124,7 +124,7 @@ namespace Com.ScmUtil
         /// <param name="serviceName">服务名</param>
         public static void StopService(string serviceName)
         {
-            // Failures here are swallowed, so the caller cannot tell whether a stop was requested.
+            // Failures are thrown on to the caller, as in StartService.
             try
             {
                 using (var controller = new System.ServiceProcess.ServiceController(serviceName))
@@ -137,7 +137,7 @@ namespace Com.ScmUtil
             }
             catch (Exception)
             {
-// ignored
+                throw;
             }
         }
 
@@ -149,18 +149,19 @@ namespace Com.ScmUtil
         public static bool ChangeStartType(string serviceName)
         {
             var serviceStartMode = Scm.QueryServiceStartType(serviceName);
-            // Only Manual and Automatic are swapped, and the result is true only when the new mode
-            // is Automatic. Disabled and any other mode are left unchanged and return false.
+            // Only Manual and Automatic are swapped, and the result is true only when the mode is
+            // then Automatic, also when the change fails. Disabled and any other mode are left
+            // unchanged and return false.
             switch (serviceStartMode)
             {
                 case ServiceStartMode.Manual:
                 {
-                    Scm.ChangeServiceStartType(serviceName, ServiceStartMode.Automatic);
+                    if (!Scm.ChangeServiceStartType(serviceName, ServiceStartMode.Automatic)) return false;
                 }
                     return true;
                 case ServiceStartMode.Automatic:
                 {
-                    Scm.ChangeServiceStartType(serviceName, ServiceStartMode.Manual);
+                    if (!Scm.ChangeServiceStartType(serviceName, ServiceStartMode.Manual)) return true;
 
                 }
                     break;
@@ -170,18 +171,18 @@ namespace Com.ScmUtil
             return false;
         }
 
-        public static void InstallService(string serviceName, string displayName, string pathName)
+        public static bool InstallService(string serviceName, string displayName, string pathName)
         {
             // The service is created as a shared-process service with Manual start. Its one
-            // dependency is passed as a '\0'-terminated string.
-            Scm.CreateService(serviceName, displayName, pathName, ServiceType.Win32ShareProcess,
+            // dependency is passed as a '\0'-terminated string. False when it is not created.
+            return Scm.CreateService(serviceName, displayName, pathName, ServiceType.Win32ShareProcess,
                               ServiceStartMode.Manual,
                               "MSSQLSERVER" + '\0');
         }
 
-        public static void UninstallService(string serviceName)
+        public static bool UninstallService(string serviceName)
         {
-            Scm.DeleteService(serviceName);
+            return Scm.DeleteService(serviceName);
         }
     }
 }
