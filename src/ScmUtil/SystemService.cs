@@ -150,8 +150,8 @@ namespace Com.ScmUtil
         {
             var serviceStartMode = Scm.QueryServiceStartType(serviceName);
             // Only Manual and Automatic are swapped, and the result is true only when the mode is
-            // then Automatic, also when the change fails. Disabled and any other mode are left
-            // unchanged and return false.
+            // Automatic afterwards, so a failed change reports the mode that stays. Disabled and
+            // any other mode are left unchanged and return false.
             switch (serviceStartMode)
             {
                 case ServiceStartMode.Manual:
