@@ -307,7 +307,7 @@ namespace Com.LogUtil {
                 StringBuilder strMsg = new StringBuilder();
                 strMsg.AppendLine(string.Format(_Trace_SQL, codeID, dt.ToString("yyyy/MM/dd HH:mm:ss")));
                 strMsg.AppendLine("SQL:");
-                strMsg.AppendLine(" " + sql.Replace("\r\n", " ").Replace(" ", " "));
+                strMsg.AppendLine(" " + sql.Replace("\r\n", " "));
                 strMsg.AppendLine("Parameter:");
                 if (parameter != null) {
                     foreach (DbParameter para in parameter) {

@@ -150,7 +150,7 @@ namespace Com.IOUtil.Direc
             // Returns full paths matching the filter, sorted oldest first by creation time.
             // Subfolders are searched only when IncludeSubdirectories is on.
             string[] files = Directory.GetFiles(fileSystemWatcher.Path, fileSystemWatcher.Filter, fileSystemWatcher.IncludeSubdirectories ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly);
-            global::System.Array.Sort(files, IO.CompareByFileTime);
+            Array.Sort(files, IO.CompareByFileTime);
             return files;
 		}
         public string[] GetOldFiles()
