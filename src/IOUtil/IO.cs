@@ -34,7 +34,7 @@ namespace Com.IOUtil
             // ever sees the finished file. Same drive keeps the move a rename; if a file of that
             // name already exists in the target, the move throws.
             string file = Path.Combine(directory, fileName);
-            string tempFile = Path.Combine(Path.GetPathRoot(directory), Guid.NewGuid().ToString("N") + "_" + fileName);
+            string tempFile = TempFileAtRoot(directory, fileName);
             dataSet.WriteXml(tempFile, mode);
             File.Move(tempFile, file);
             return file;
@@ -45,7 +45,7 @@ namespace Com.IOUtil
         public static string WriteTo(DataTable dataTable, string directory, string fileName, XmlWriteMode mode)
         {
             string file = Path.Combine(directory, fileName);
-            string tempFile = Path.Combine(Path.GetPathRoot(directory), Guid.NewGuid().ToString("N") + "_" + fileName);
+            string tempFile = TempFileAtRoot(directory, fileName);
             dataTable.WriteXml(tempFile, mode);
             File.Move(tempFile, file);
             return file;
@@ -58,7 +58,7 @@ namespace Com.IOUtil
         public static string CompressTo(DataSet dataSet, string directory, string fileName, XmlWriteMode mode)
         {
             string file = Path.Combine(directory, fileName);
-            string tempFile = Path.Combine(Path.GetPathRoot(directory), Guid.NewGuid().ToString("N") + "_" + fileName);
+            string tempFile = TempFileAtRoot(directory, fileName);
             using (FileStream fs = new FileStream(tempFile, FileMode.Create))
             {
                 using (System.IO.Compression.GZipStream gzip = new System.IO.Compression.GZipStream(fs, System.IO.Compression.CompressionMode.Compress))
@@ -77,7 +77,7 @@ namespace Com.IOUtil
         public static string CompressTo(DataTable dataTable, string directory, string fileName, XmlWriteMode mode)
         {
             string file = Path.Combine(directory, fileName);
-            string tempFile = Path.Combine(Path.GetPathRoot(directory), Guid.NewGuid().ToString("N") + "_" + fileName);
+            string tempFile = TempFileAtRoot(directory, fileName);
             using (FileStream fs = new FileStream(tempFile, FileMode.Create))
             {
                 using (System.IO.Compression.GZipStream gzip = new System.IO.Compression.GZipStream(fs, System.IO.Compression.CompressionMode.Compress))
@@ -87,6 +87,13 @@ namespace Com.IOUtil
             }
             File.Move(tempFile, file);
             return file;
+        }
+        /// <summary>
+        /// A new unique name at the root of the directory's drive, for WriteTo and CompressTo.
+        /// </summary>
+        private static string TempFileAtRoot(string directory, string fileName)
+        {
+            return Path.Combine(Path.GetPathRoot(directory), Guid.NewGuid().ToString("N") + "_" + fileName);
         }
         /// <summary>
         /// 从xml文件中读取命令名(根节点下第一个子节点的名称)
